@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using Jotunn.Configs;
 using Jotunn.Entities;
-using Jotunn.Extensions;
 using Jotunn.Managers;
 using Jotunn.Utils;
 using UnityEngine;
@@ -65,6 +64,7 @@ namespace SyveVio {
         private ConfigEntry<bool> WantRecipes;
         public ConfigEntry<bool> ModEnable;
         public CustomStatusEffect HenriksEffect;
+        private FileSystemWatcher watcher;
         
 
         void Awake()
@@ -100,7 +100,7 @@ namespace SyveVio {
 
         private void SetupWatcher()
         {
-            FileSystemWatcher watcher = new FileSystemWatcher(Paths.ConfigPath, ConfigFileName);
+            watcher = new FileSystemWatcher(Paths.ConfigPath, ConfigFileName);
             watcher.Changed += new FileSystemEventHandler(OnConfigFileChanged);
             watcher.EnableRaisingEvents = true;
         }

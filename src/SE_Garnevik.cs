@@ -1,0 +1,5 @@
+namespace SyveVio {
+    public class SE_Garnevik : StatusEffect
+    {
+    }
+}
