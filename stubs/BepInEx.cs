@@ -102,7 +102,9 @@ namespace BepInEx.Configuration
         }
 
         // Numbers are read and written in the invariant culture.
-        public void SetSerializedValue(string text) => BoxedValue = TypeDescriptor.GetConverter(SettingType).ConvertFromInvariantString(text);
+        public void SetSerializedValue(string text) => BoxedValue = Parse(text);
+
+        internal object Parse(string text) => TypeDescriptor.GetConverter(SettingType).ConvertFromInvariantString(text);
 
         public string GetSerializedValue() => TypeDescriptor.GetConverter(SettingType).ConvertToInvariantString(value);
     }
@@ -148,7 +150,7 @@ namespace BepInEx.Configuration
             var entry = new ConfigEntry<T>(this, section, key, configDescription) { value = defaultValue };
             entries[(section, key)] = entry;
             if (fileValues.TryGetValue((section, key), out var text))
-                entry.value = TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
+                entry.value = entry.Parse(text);
             Save();
             return entry;
         }

@@ -173,8 +173,11 @@ namespace Jotunn.Managers
             bool saveOnConfigSet = config.SaveOnConfigSet;
             config.SaveOnConfigSet = false;
             foreach (var (section, key, value) in values)
-                if (config[section, key].Description.Tags.OfType<ConfigurationManagerAttributes>().Any(tag => tag.IsAdminOnly == true))
-                    config[section, key].SetSerializedValue(value);
+            {
+                var entry = config[section, key];
+                if (entry.Description.Tags.OfType<ConfigurationManagerAttributes>().Any(tag => tag.IsAdminOnly == true))
+                    entry.SetSerializedValue(value);
+            }
             config.SaveOnConfigSet = saveOnConfigSet;
             OnConfigurationSynchronized?.Invoke(this, new ConfigurationSynchronizationEventArgs { InitialSynchronization = !synchronized });
             synchronized = true;
