@@ -1,5 +1,5 @@
 // The start: plays BepInEx's and the game's part for SyveVio on the stand-ins in stubs/.
-// dotnet run --project example -- <game folder> [set SECTION KEY VALUE | sync SECTION KEY VALUE | admin on|off]...
+// dotnet run --project example -- <game folder> [set|edit|sync SECTION KEY VALUE | admin on|off | world]...
 using System;
 using System.IO;
 using System.Linq;
@@ -49,24 +49,45 @@ var config = plugins[0].Config;
 SynchronizationManager.Instance.ReceiveConfig(config);
 Console.WriteLine("== local player spawned, connected");
 Console.Write(Weapons());
-foreach (var monster in ZNetScene.instance.m_prefabs)
-    Console.WriteLine($"{monster.name} drops: " + string.Join(", ", monster.GetComponent<CharacterDrop>().m_drops
-        .Select(d => $"{d.m_prefab.name} chance {d.m_chance} amount {d.m_amountMin}-{d.m_amountMax}")));
+Console.Write(Drops());
 
-for (int i = 1; i < args.Length; i += args[i] == "admin" ? 2 : 4)
+for (int i = 1, count; i < args.Length; i += count)
 {
-    Console.WriteLine("== " + string.Join(" ", args.Skip(i).Take(args[i] == "admin" ? 2 : 4)));
-    if (args[i] == "admin")
+    count = args[i] == "world" ? 1 : args[i] == "admin" ? 2 : 4;
+    Console.WriteLine("== " + string.Join(" ", args.Skip(i).Take(count)));
+    if (args[i] == "world")
+    {
+        // The player loads into a world again in the same session.
+        PrefabManager.InvokeOnPrefabsRegistered();
+        while (MonoBehaviour.RunFrame(0.5f)) { }
+        Console.Write(Drops());
+    }
+    else if (args[i] == "admin")
         SynchronizationManager.Instance.ReceiveAdminStatus(args[i + 1] == "on");
     else if (args[i] == "sync")
         SynchronizationManager.Instance.ReceiveConfig(config, (args[i + 1], args[i + 2], args[i + 3]));
     else
     {
-        // The configuration manager sets the entry, which saves the file; the plugin's watcher applies it.
-        string before = Weapons();
-        config[args[i + 1], args[i + 2]].SetSerializedValue(args[i + 3]);
-        for (int wait = 0; wait < 50 && Weapons() == before; wait++) Thread.Sleep(100);
-        Thread.Sleep(100);
+        // The configuration manager sets the entry, which saves the file, or a text editor changes the file;
+        // the plugin's watcher applies it on a coming frame.
+        string before = Weapons(), section = "";
+        if (args[i] == "set")
+            config[args[i + 1], args[i + 2]].SetSerializedValue(args[i + 3]);
+        else
+        {
+            var lines = File.ReadAllLines(config.ConfigFilePath);
+            for (int n = 0; n < lines.Length; n++)
+            {
+                if (lines[n].StartsWith('[')) section = lines[n];
+                if (section == $"[{args[i + 1]}]" && lines[n].StartsWith(args[i + 2] + " =")) lines[n] = $"{args[i + 2]} = {args[i + 3]}";
+            }
+            File.WriteAllLines(config.ConfigFilePath, lines);
+        }
+        for (int wait = 0; wait < 50 && Weapons() == before; wait++)
+        {
+            Thread.Sleep(100);
+            MonoBehaviour.RunFrame(0.1f);
+        }
     }
     Console.Write(Weapons());
 }
@@ -76,6 +97,10 @@ static string Weapons() =>
     string.Concat(ItemManager.Instance.Items.Select(item => Damages(item.ItemPrefab.name + " prefab", item.ItemDrop.m_itemData))
         .Concat(ItemDrop.m_instances.Select(drop => Damages(drop.gameObject.name + " world", drop.m_itemData)))
         .Concat((Player.m_localPlayer?.GetInventory().GetAllItems() ?? new()).Select(data => Damages(data.m_dropPrefab.name + " inventory", data))));
+
+static string Drops() =>
+    string.Concat(ZNetScene.instance.m_prefabs.Select(monster => $"{monster.name} drops: " + string.Join(", ", monster.GetComponent<CharacterDrop>().m_drops
+        .Select(d => $"{d.m_prefab.name} chance {d.m_chance} amount {d.m_amountMin}-{d.m_amountMax}")) + "\n"));
 
 static string Damages(string where, ItemDrop.ItemData data)
 {

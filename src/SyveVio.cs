@@ -65,6 +65,7 @@ namespace SyveVio {
         public ConfigEntry<bool> ModEnable;
         public CustomStatusEffect HenriksEffect;
         private FileSystemWatcher watcher;
+        private volatile bool configFileChanged;
         
 
         void Awake()
@@ -109,6 +110,17 @@ namespace SyveVio {
         {
             if (e.FullPath == ConfigFileFullPath)
             {
+                configFileChanged = true;
+            }
+        }
+
+        // The watcher raises its events on a thread of its own; the change is read and applied on the game's thread.
+        private void Update()
+        {
+            if (configFileChanged)
+            {
+                configFileChanged = false;
+                Config.Reload();
                 if (Player.m_localPlayer)
                 {
                     SetupDamages();
@@ -260,6 +272,7 @@ LoadAssetBundle(){
                     Logger.LogInfo(weaponName);
                     Logger.LogInfo(chance.ToString() + "  Drops From: " + monster);
                     
+                    monsterPrefab.GetComponent<CharacterDrop>().m_drops.RemoveAll(drop => drop.m_prefab == weapon);
                     monsterPrefab.GetComponent<CharacterDrop>().m_drops.Add(new CharacterDrop.Drop()
                         {
                             m_prefab = weapon,

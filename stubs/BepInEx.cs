@@ -132,14 +132,22 @@ namespace BepInEx.Configuration
         public ConfigFile(string configPath)
         {
             ConfigFilePath = configPath;
-            if (!File.Exists(configPath)) return;
+            Reload();
+        }
+
+        // Reads the file again; each bound entry takes the value that the file holds for it.
+        public void Reload()
+        {
+            if (!File.Exists(ConfigFilePath)) return;
             string section = "";
-            foreach (var line in File.ReadAllLines(configPath).Select(l => l.Trim()))
+            foreach (var line in File.ReadAllLines(ConfigFilePath).Select(l => l.Trim()))
             {
                 if (line.StartsWith('[') && line.EndsWith(']')) section = line[1..^1];
                 else if (!line.StartsWith('#') && line.Contains('='))
                     fileValues[(section, line[..line.IndexOf('=')].Trim())] = line[(line.IndexOf('=') + 1)..].Trim();
             }
+            foreach (var entry in entries.Values)
+                if (fileValues.TryGetValue((entry.Section, entry.Key), out var text)) entry.value = entry.Parse(text);
         }
 
         public ConfigEntryBase this[string section, string key] => entries[(section, key)];

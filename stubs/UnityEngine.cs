@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -20,6 +21,11 @@ namespace UnityEngine
     {
         private readonly List<Component> components = new List<Component>();
 
+        // As in Unity, components are reached on the main thread alone: the one that made the first GameObject.
+        private static readonly Thread mainThread;
+
+        static GameObject() => mainThread = Thread.CurrentThread;
+
         public GameObject() { }
 
         public GameObject(string name) => this.name = name;
@@ -30,13 +36,15 @@ namespace UnityEngine
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObject = this;
             components.Add(component);
+            if (component is MonoBehaviour behaviour) MonoBehaviour.live.Add(behaviour);
             componentType.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, null);
             return component;
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T GetComponent<T>() => Thread.CurrentThread == mainThread ? components.OfType<T>().FirstOrDefault()
+            : throw new InvalidOperationException("GetComponent can only be called from the main thread");
     }
 
     public class Component : Object
@@ -53,6 +61,7 @@ namespace UnityEngine
         }
 
         private static readonly List<Routine> running = new List<Routine>();
+        internal static readonly List<MonoBehaviour> live = new List<MonoBehaviour>();
 
         // Runs the routine to its first yield at once; RunFrame moves it on.
         public void StartCoroutine(IEnumerator routine)
@@ -68,10 +77,12 @@ namespace UnityEngine
             return true;
         }
 
-        // One frame of the player loop: each running coroutine whose wait is over goes on by one step.
-        // Returns whether any coroutine is still running.
+        // One frame of the player loop: each behaviour's Update, if it has one, then each running coroutine whose
+        // wait is over goes on by one step. Returns whether any coroutine is still running.
         public static bool RunFrame(float deltaTime)
         {
+            foreach (var behaviour in live.ToList())
+                behaviour.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
             foreach (var routine in running.ToList())
                 if ((routine.Wait -= deltaTime) <= 0f && !Resume(routine)) running.Remove(routine);
             return running.Count > 0;

@@ -85,10 +85,11 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J7_Drops_EachWeaponJoinsItsMonster()
+        public void J7_Drops_EachWeaponJoinsItsMonster_OnceHoweverOftenAWorldLoads()
         {
             using var game = new Game();
-            string output = game.Run();
+            string output = game.Run("world");
+            Assert.Contains("Eikthyr drops: HenriksTestSword chance 0.01 amount 1-1, Musou_Isshin chance 0.01 amount 1-1\n", Game.Part(output, "world"));
             Assert.Contains("Eikthyr drops: HenriksTestSword chance 0.01 amount 1-1, Musou_Isshin chance 0.01 amount 1-1\n", output);
             Assert.Contains("Bonemass drops: ScuffedSword chance 0.01 amount 1-1, Megid chance 0.01 amount 1-1, Partizan chance 0.01 amount 1-1\n", output);
             Assert.Contains("Dragon drops: SkywardBlade chance 0.01 amount 1-1, JadeCutter chance 0.01 amount 1-1\n", output);
@@ -111,10 +112,11 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J8_LiveChange_IsSavedAndAppliedByTheWatcher()
+        public void J8_LiveChange_IsSavedAndAppliedByTheWatcher_AsIsAnEditOfTheFile()
         {
             using var game = new Game();
-            string output = game.Run("set", "Megid", "Slash", "60", "set", "Henriks Sword", "Slash", "61");
+            string output = game.Run("set", "Megid", "Slash", "60", "set", "Henriks Sword", "Slash", "61", "edit", "Partizan", "Pierce", "62");
+            Assert.Contains("Partizan prefab: slash 0, pierce 62,", Game.Part(output, "edit Partizan Pierce 62"));
             string megid = Game.Part(output, "set Megid Slash 60");
             Assert.Contains("Megid prefab: slash 60,", megid);
             Assert.Contains("Megid(Clone) world: slash 60,", megid);
