@@ -70,11 +70,12 @@ for (int i = 1, count; i < args.Length; i += count)
     {
         // The configuration manager sets the entry, which saves the file, or a text editor changes the file;
         // the plugin's watcher applies it on a coming frame.
-        string before = Weapons(), section = "";
+        string before = Weapons();
         if (args[i] == "set")
             config[args[i + 1], args[i + 2]].SetSerializedValue(args[i + 3]);
         else
         {
+            string section = "";
             var lines = File.ReadAllLines(config.ConfigFilePath);
             for (int n = 0; n < lines.Length; n++)
             {

@@ -30,14 +30,14 @@ namespace UnityEngine
 
         public GameObject(string name) => this.name = name;
 
-        // Creates the component and calls its Awake, public or private, as Unity does.
+        // Creates the component and calls its Awake.
         public Component AddComponent(Type componentType)
         {
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObject = this;
             components.Add(component);
             if (component is MonoBehaviour behaviour) MonoBehaviour.live.Add(behaviour);
-            componentType.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, null);
+            component.CallMessage("Awake");
             return component;
         }
 
@@ -50,6 +50,10 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+
+        // Calls the message method (Awake, Update), public or private, if the component has one, as Unity does.
+        internal void CallMessage(string name) =>
+            GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
     }
 
     public class MonoBehaviour : Component
@@ -82,7 +86,7 @@ namespace UnityEngine
         public static bool RunFrame(float deltaTime)
         {
             foreach (var behaviour in live.ToList())
-                behaviour.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
+                behaviour.CallMessage("Update");
             foreach (var routine in running.ToList())
                 if ((routine.Wait -= deltaTime) <= 0f && !Resume(routine)) running.Remove(routine);
             return running.Count > 0;
