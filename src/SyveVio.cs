@@ -5,7 +5,6 @@ using HarmonyLib;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Jotunn.Configs;
@@ -128,9 +127,8 @@ namespace SyveVio {
             }
         }
 
-        private void
-LoadAssetBundle(){
-	Jotunn.Logger.LogInfo("Embedded resources: " + string.Join(",", typeof(SyveVio).Assembly.GetManifestResourceNames()));
+        private void LoadAssetBundle(){
+            Jotunn.Logger.LogInfo("Embedded resources: " + string.Join(",", typeof(SyveVio).Assembly.GetManifestResourceNames()));
             hweps = AssetUtils.LoadAssetBundleFromResources("henrikstestsword", typeof(SyveVio).Assembly);
         }
 
@@ -267,7 +265,7 @@ LoadAssetBundle(){
                 float chance = weaponDrops[weaponName].Value;
                 var weapon = PrefabManager.Instance.GetPrefab(weaponName);
                 var monsterPrefab = PrefabManager.Instance.GetPrefab(monster);
-                if (weapon != null & monsterPrefab != null)
+                if (weapon != null && monsterPrefab != null)
                 {
                     Logger.LogInfo(weaponName);
                     Logger.LogInfo(chance.ToString() + "  Drops From: " + monster);
