@@ -1,4 +1,4 @@
-// The start: plays BepInEx's and the game's part for SyveVio on the stand-ins in stubs/.
+// Plays BepInEx's and the game's part for SyveVio on the stand-ins in stubs/.
 // dotnet run --project example -- <game folder> [set|edit|sync SECTION KEY VALUE | admin on|off | world]...
 using System;
 using System.IO;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SyveVio.Tests
 {
-    public class JobTests
+    public class PluginTests
     {
         private static readonly string[] Weapons =
             { "HenriksTestSword", "ScuffedSword", "Megid", "Musou_Isshin", "Partizan", "SkywardBlade", "DarkSword", "JadeCutter", "TheFlute", "GarnevikMs" };
@@ -12,7 +12,7 @@ namespace SyveVio.Tests
         private const string Greeting = "[Info   :   SyveVio] OOOOOODDDDDDDIIIIIIINNNNNNN!!!!!!!!";
 
         [Fact]
-        public void J1_Load_WritesEveryDefaultAndGreets_AndKeepsAValueAlreadyInTheFile()
+        public void Load_WritesEveryDefaultAndGreets_AndKeepsAValueAlreadyInTheFile()
         {
             using var game = new Game();
             Assert.Contains(Greeting, game.Run());
@@ -28,7 +28,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J2_ModSwitchOff_RegistersNothingAndLogsNoGreeting()
+        public void ModSwitchOff_RegistersNothingAndLogsNoGreeting()
         {
             using var game = new Game();
             game.WriteConfig("[_Enable or Disable the Mod]\nEnable = false\n");
@@ -38,7 +38,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J3_Content_TenForgeWeaponsAndTheEffectPrefabs()
+        public void Content_TenForgeWeaponsAndTheEffectPrefabs()
         {
             using var game = new Game();
             string registered = Game.Part(game.Run(), "registered");
@@ -50,7 +50,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J4_RecipeSwitchOff_EachWeaponNeedsSwordCheat()
+        public void RecipeSwitchOff_EachWeaponNeedsSwordCheat()
         {
             using var game = new Game();
             game.WriteConfig("[_General.Toggles]\nWant Recipes? = false\n");
@@ -60,7 +60,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J5_HenriksVision_IsRegisteredWithIconMessagesTooltipAndStartEffect()
+        public void HenriksVision_IsRegisteredWithIconMessagesTooltipAndStartEffect()
         {
             using var game = new Game();
             Assert.Contains("status effect Henriks Vision: icon item_HenriksTestSword, start \"Garnevik grants you hes Vision\", stop \"Henriks Vision Has Ended\", "
@@ -68,7 +68,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J6_Damages_ComeFromEachSectionOnceThePlayerExists()
+        public void Damages_ComeFromEachSectionOnceThePlayerExists()
         {
             using var game = new Game();
             game.WriteConfig("[Partizan]\nPierce = 33\n[Beatrick]\nBlunt = 14\n");
@@ -85,7 +85,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J7_Drops_EachWeaponJoinsItsMonster_OnceHoweverOftenAWorldLoads()
+        public void Drops_EachWeaponJoinsItsMonster_OnceHoweverOftenAWorldLoads()
         {
             using var game = new Game();
             string output = game.Run("world");
@@ -112,7 +112,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J8_LiveChange_IsSavedAndAppliedByTheWatcher_AsIsAnEditOfTheFile()
+        public void LiveChange_IsSavedAndAppliedByTheWatcher_AsIsAnEditOfTheFile()
         {
             using var game = new Game();
             string output = game.Run("set", "Megid", "Slash", "60", "set", "Henriks Sword", "Slash", "61", "edit", "Partizan", "Pierce", "62");
@@ -127,7 +127,7 @@ namespace SyveVio.Tests
         }
 
         [Fact]
-        public void J9_ServerSync_AppliesWithoutSaving_AndAdminChangesAreLogged()
+        public void ServerSync_AppliesWithoutSaving_AndAdminChangesAreLogged()
         {
             using var game = new Game();
             string output = game.Run("sync", "Megid", "Slash", "70", "admin", "on", "admin", "off");
