@@ -146,8 +146,13 @@ namespace BepInEx.Configuration
                 else if (!line.StartsWith('#') && line.Contains('='))
                     fileValues[(section, line[..line.IndexOf('=')].Trim())] = line[(line.IndexOf('=') + 1)..].Trim();
             }
-            foreach (var entry in entries.Values)
-                if (fileValues.TryGetValue((entry.Section, entry.Key), out var text)) entry.value = entry.Parse(text);
+            foreach (var entry in entries.Values) TakeFileValue(entry);
+        }
+
+        private void TakeFileValue(ConfigEntryBase entry)
+        {
+            if (fileValues.TryGetValue((entry.Section, entry.Key), out var text))
+                entry.value = entry.Parse(text);
         }
 
         public ConfigEntryBase this[string section, string key] => entries[(section, key)];
@@ -157,8 +162,7 @@ namespace BepInEx.Configuration
         {
             var entry = new ConfigEntry<T>(this, section, key, configDescription) { value = defaultValue };
             entries[(section, key)] = entry;
-            if (fileValues.TryGetValue((section, key), out var text))
-                entry.value = entry.Parse(text);
+            TakeFileValue(entry);
             Save();
             return entry;
         }
